@@ -1,5 +1,5 @@
 using PDFMiniTool.Resources;
-using PDFMiniTool.Utilities;
+using PDFMiniTool.Properties;
 using System.Globalization;
 using System.Threading;
 using System.Windows;
@@ -26,7 +26,7 @@ namespace PDFMiniTool
         protected override void OnStartup(StartupEventArgs e)
         {
             // Throws if the saved name is not a recognised culture.
-            CultureInfo ci = new CultureInfo(Settings.Default.CultureInfo);
+            CultureInfo ci = new CultureInfo(Settings.Default.Culture_ISO_CODE);
 
             // Cultures are set before the window is resolved so its localized text loads in the
             // saved language.

@@ -1,23 +1,17 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
-using Microsoft.Practices.Unity;
-using PDFMiniTool.Controls;
+using Unity;
+using Unity.Lifetime;
 using PDFMiniTool.Models;
 using PDFMiniTool.Resources;
-using PDFMiniTool.Utilities;
 using PDFMiniTool.ViewModels;
 using PDFMiniTool.Views;
-using BelvoLia.Converters;
-using BelvoLia.Helpers;
-using BelvoLia.Messages;
-using BelvoLia.Models;
 using BelvoLia.UserControls.HeaderAd;
 using System.ComponentModel;
 using System.Globalization;
 using System.Threading;
 using System.Windows;
 using WPFLocalizeExtension.Engine;
-using BelvoLia.UserControls.Popup;
 
 namespace PDFMiniTool
 {

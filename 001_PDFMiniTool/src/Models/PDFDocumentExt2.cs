@@ -14,7 +14,7 @@ using GalaSoft.MvvmLight;
 
 using PDFMiniTool.Helpers;
 using PDFMiniTool.ViewModels;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace PDFMiniTool.Models
 {
@@ -182,7 +182,7 @@ namespace PDFMiniTool.Models
             }
         }
 
-        private Dictionary<String, String> _pdfInfo;
+        private System.util.INullValueDictionary<String, String> _pdfInfo;
         private int _pdfPermission;
         private bool _isProtected;
 
@@ -216,7 +216,7 @@ namespace PDFMiniTool.Models
         public string PdfVersion {
             get
             {
-                return IsLoaded ? String.Format(LocalizedStrings.Resources.PdfVersionInfo, _pdfReader.PdfVersion) : ""; 
+                return IsLoaded ? String.Format(Resources.Resources.PdfVersionInfo, _pdfReader.PdfVersion) : ""; 
             }
         }
 
@@ -225,14 +225,14 @@ namespace PDFMiniTool.Models
         {
             get
             {
-                return this.GetInfoFromDictionary(PdfName.TITLE);
+                return this.GetInfoFromDictionary(PdfName.Title);
             }
             set 
             {
                 if (!IsLoaded)
                     return;
 
-                _pdfInfo[this.GetPdfName(PdfName.TITLE)] = value;
+                _pdfInfo[this.GetPdfName(PdfName.Title)] = value;
                 RaisePropertyChanged("Title");
             }
         }
@@ -241,14 +241,14 @@ namespace PDFMiniTool.Models
         {
             get
             {
-                return this.GetInfoFromDictionary(PdfName.AUTHOR);
+                return this.GetInfoFromDictionary(PdfName.Author);
             }
             set 
             {
                 if (!IsLoaded)
                     return;
 
-                _pdfInfo[this.GetPdfName(PdfName.AUTHOR)] = value;
+                _pdfInfo[this.GetPdfName(PdfName.Author)] = value;
                 RaisePropertyChanged("Author");
             }
         }
@@ -257,7 +257,7 @@ namespace PDFMiniTool.Models
         { 
             get 
             {
-                return this.GetInfoFromDictionary(PdfName.KEYWORDS);
+                return this.GetInfoFromDictionary(PdfName.Keywords);
             }
 
             set
@@ -265,7 +265,7 @@ namespace PDFMiniTool.Models
                 if (!IsLoaded)
                     return;
 
-                _pdfInfo[this.GetPdfName(PdfName.KEYWORDS)] = value;
+                _pdfInfo[this.GetPdfName(PdfName.Keywords)] = value;
                 RaisePropertyChanged("Keywords");
             }
         }
@@ -274,14 +274,14 @@ namespace PDFMiniTool.Models
         { 
             get
             {
-                return this.GetInfoFromDictionary(PdfName.SUBJECT);
+                return this.GetInfoFromDictionary(PdfName.Subject);
             }
             set 
             {
                 if (!IsLoaded)
                     return;
 
-                _pdfInfo[this.GetPdfName(PdfName.SUBJECT)] = value;
+                _pdfInfo[this.GetPdfName(PdfName.Subject)] = value;
                 RaisePropertyChanged("Subject");
             }
         }
@@ -290,14 +290,14 @@ namespace PDFMiniTool.Models
         { 
             get
             {
-                return this.GetInfoFromDictionary(PdfName.PRODUCER);
+                return this.GetInfoFromDictionary(PdfName.Producer);
             }
             private set 
             {
                 if (!IsLoaded)
                     return;
 
-                _pdfInfo[this.GetPdfName(PdfName.PRODUCER)] = value;
+                _pdfInfo[this.GetPdfName(PdfName.Producer)] = value;
                 RaisePropertyChanged("Producer");
             }
         }
@@ -306,14 +306,14 @@ namespace PDFMiniTool.Models
         { 
             get
             {
-                return this.GetInfoFromDictionary(PdfName.CREATOR);
+                return this.GetInfoFromDictionary(PdfName.Creator);
             }
             private set 
             {
                 if (!IsLoaded)
                     return;
 
-                _pdfInfo[this.GetPdfName(PdfName.CREATOR)] = value;
+                _pdfInfo[this.GetPdfName(PdfName.Creator)] = value;
                 RaisePropertyChanged("Creator");
             }
         }
@@ -325,7 +325,7 @@ namespace PDFMiniTool.Models
                 if (!IsLoaded)
                     return null;
 
-                String dateTime = GetInfoFromDictionary(PdfName.CREATIONDATE);
+                String dateTime = GetInfoFromDictionary(PdfName.Creationdate);
                 // An absent or empty date gives null without attempting to decode it.
                 if (String.IsNullOrEmpty(dateTime))
                     return null;
@@ -341,7 +341,7 @@ namespace PDFMiniTool.Models
                 if (!IsLoaded)
                     return null;
 
-                String dateTime = GetInfoFromDictionary(PdfName.MODDATE);
+                String dateTime = GetInfoFromDictionary(PdfName.Moddate);
                 if (String.IsNullOrEmpty(dateTime))
                     return null;
                 else
@@ -450,7 +450,7 @@ namespace PDFMiniTool.Models
             {
                 if (!IsProtected)
                     return false;
-                return (_pdfPermission & (int)(PdfWriter.ALLOW_PRINTING | PdfWriter.ALLOW_DEGRADED_PRINTING)) != 0; 
+                return (_pdfPermission & (int)(PdfWriter.ALLOW_PRINTING | PdfWriter.ALLOW_DEGRADED_PRINTING)) == (int)(PdfWriter.ALLOW_PRINTING | PdfWriter.ALLOW_DEGRADED_PRINTING); 
             }
             set
             {
@@ -855,7 +855,7 @@ namespace PDFMiniTool.Models
         {
             if (!File.Exists(path))
             {
-                MessageBoxResult errorResult = MessageBox.Show(LocalizedStrings.Resources.PdfFileNoExist, LocalizedStrings.Resources.PDF_Reader_Open_Header, MessageBoxButton.OK, MessageBoxImage.Hand);
+                MessageBoxResult errorResult = MessageBox.Show(String.Format(Resources.Resources.MsgBox_MissingFile, path), Resources.Resources.MsgBox_Title_ErrorOpenFile, MessageBoxButton.OK, MessageBoxImage.Hand);
                 return false;
             }
 
@@ -921,14 +921,15 @@ namespace PDFMiniTool.Models
                 if (password != null)
                 {
                     _pdfReader = new PdfReader(path, LocalStore.GetInstance().EncodingForConvert.GetBytes(password));
-                    // A reader that opened without full permissions is kept. The loop below then
-                    // skips the password dialog and goes straight to the full-permissions
-                    // question.
+                    // A reader that opened without full permissions is kept, its password recorded as
+                    // the user password. The loop below then skips the password dialog and goes
+                    // straight to the full-permissions question. With full permissions the
+                    // password is the owner password, as in the loop.
                     if (!_pdfReader.IsOpenedWithFullPermissions)
-                        this.OwnerPassword = password;
+                        this.UserPassword = password;
                     else
                     {
-                        this.UserPassword = password;
+                        this.OwnerPassword = password;
                         return true;
                     }
                 }
@@ -948,7 +949,7 @@ namespace PDFMiniTool.Models
             }
             catch(Exception ex)
             {
-                MessageBoxResult errorResult = MessageBox.Show(ex.Message, LocalizedStrings.Resources.PDF_Reader_Open_Header, MessageBoxButton.OK, MessageBoxImage.Hand);
+                MessageBoxResult errorResult = MessageBox.Show(ex.Message, Resources.Resources.MsgBox_Title_ErrorOpenFile, MessageBoxButton.OK, MessageBoxImage.Hand);
                 this.InnerClose();
                 return false;
             }
@@ -963,14 +964,14 @@ namespace PDFMiniTool.Models
                 if (_pdfReader == null)
                 {
                     PasswordDialog passwordDialog = new PasswordDialog();
-                    passwordDialog.Banner.Text = LocalizedStrings.Resources.Password_Open_Sub;
+                    passwordDialog.Prompt = String.Format(Resources.Resources.Prompt_Password, path);
                     bool? result = passwordDialog.ShowDialog();
                     if (!(result.HasValue && result.Value == true))
                     {
                         this.InnerClose();
                         return false;
                     }
-                    opwd = passwordDialog.tbxUserPassword.Password;
+                    opwd = passwordDialog.Password;
 
                     try
                     {
@@ -982,7 +983,7 @@ namespace PDFMiniTool.Models
                     }
                     catch (Exception ex)
                     {
-                        MessageBoxResult errorResult = MessageBox.Show(ex.Message, LocalizedStrings.Resources.PDF_Reader_Open_Header, MessageBoxButton.OK, MessageBoxImage.Hand);
+                        MessageBoxResult errorResult = MessageBox.Show(ex.Message, Resources.Resources.MsgBox_Title_ErrorOpenFile, MessageBoxButton.OK, MessageBoxImage.Hand);
                         this.InnerClose();
                         return false;
                     }
@@ -992,7 +993,7 @@ namespace PDFMiniTool.Models
                 // reader and asks for another password. Cancel abandons the open.
                 if (!_pdfReader.IsOpenedWithFullPermissions)
                 {
-                    MessageBoxResult mboxResult = MessageBox.Show(LocalizedStrings.Resources.Password_Owner_FullPermission_Sub, LocalizedStrings.Resources.PDF_Reader_Open_Header, MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
+                    MessageBoxResult mboxResult = MessageBox.Show(Resources.Resources.Password_Owner_FullPermission_Sub, Resources.Resources.MsgBox_Title_ErrorOpenFile, MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
                     if (mboxResult == MessageBoxResult.Yes) {
                         // 打开后以open密码再次打开
                         this.FullPath = path;
@@ -1052,45 +1053,45 @@ namespace PDFMiniTool.Models
                 return false;
             // Starts from the flags iTextSharp reports. It then adds the window flags and the
             // non-full-screen mode found in the catalog's /ViewerPreferences dictionary.
-            _pdfViewerPreferences = _pdfReader.ViewerPreferences;
+            _pdfViewerPreferences = _pdfReader.SimpleViewerPreferences;
             PdfDictionary catalog = _pdfReader.Catalog;
 
-            PdfDictionary vpref = catalog.GetAsDict(PdfName.VIEWERPREFERENCES);
+            PdfDictionary vpref = catalog.GetAsDict(PdfName.Viewerpreferences);
             if (vpref != null)
             {
-                if (vpref.Contains(PdfName.HIDETOOLBAR))
+                if (vpref.Contains(PdfName.Hidetoolbar))
                     _pdfViewerPreferences |= PdfWriter.HideToolbar;
-                if (vpref.Contains(PdfName.HIDEMENUBAR))
+                if (vpref.Contains(PdfName.Hidemenubar))
                     _pdfViewerPreferences |= PdfWriter.HideMenubar;
-                if (vpref.Contains(PdfName.HIDEWINDOWUI))
+                if (vpref.Contains(PdfName.Hidewindowui))
                     _pdfViewerPreferences |= PdfWriter.HideWindowUI;
-                if(vpref.Contains(PdfName.CENTERWINDOW))
+                if(vpref.Contains(PdfName.Centerwindow))
                     _pdfViewerPreferences |= PdfWriter.CenterWindow;
-                if (vpref.Contains(PdfName.DISPLAYDOCTITLE))
+                if (vpref.Contains(PdfName.Displaydoctitle))
                     _pdfViewerPreferences |= PdfWriter.DisplayDocTitle;
 
-                if (vpref.Contains(PdfName.NONFULLSCREENPAGEMODE))
+                if (vpref.Contains(PdfName.Nonfullscreenpagemode))
                 {
-                    PdfName mode = vpref.GetAsName(PdfName.NONFULLSCREENPAGEMODE);
-                    if (mode.CompareTo(PdfName.USENONE) == 0)
+                    PdfName mode = vpref.GetAsName(PdfName.Nonfullscreenpagemode);
+                    if (mode.CompareTo(PdfName.Usenone) == 0)
                         _pdfViewerPreferences |= PdfWriter.NonFullScreenPageModeUseNone;
-                    else if (mode.CompareTo(PdfName.USEOUTLINES) == 0)
+                    else if (mode.CompareTo(PdfName.Useoutlines) == 0)
                         _pdfViewerPreferences |= PdfWriter.NonFullScreenPageModeUseOutlines;
-                    else if (mode.CompareTo(PdfName.USETHUMBS) == 0)
+                    else if (mode.CompareTo(PdfName.Usethumbs) == 0)
                         _pdfViewerPreferences |= PdfWriter.NonFullScreenPageModeUseThumbs;
-                    else if (mode.CompareTo(PdfName.USEOC) == 0)
+                    else if (mode.CompareTo(PdfName.Useoc) == 0)
                         _pdfViewerPreferences |= PdfWriter.NonFullScreenPageModeUseOC;
                 }
             }
 
             // Only an /OpenAction stored as a dictionary is read. One stored directly as a
             // destination array gives null here, and the fit mode and zoom keep their defaults.
-            PdfDictionary openaction = catalog.GetAsDict(PdfName.OPENACTION);
+            PdfDictionary openaction = catalog.GetAsDict(PdfName.Openaction);
             if (openaction != null)
             {
                 // Only a GoTo action with a /D destination is read. In that array element 0 is the
                 // page and element 1 the fit type.
-                if (openaction.Contains(PdfName.S) && (openaction.GetAsName(PdfName.S).CompareTo(PdfName.GOTO) == 0))
+                if (openaction.Contains(PdfName.S) && (openaction.GetAsName(PdfName.S).CompareTo(PdfName.Goto) == 0))
                 {
                     if (openaction.Contains(PdfName.D))
                     {
@@ -1100,15 +1101,15 @@ namespace PDFMiniTool.Models
                         {
                             // /FitB is what Save writes for the default mode, so Default survives
                             // a save and reopen.
-                            if (fitmode.CompareTo(PdfName.FITB) == 0)
+                            if (fitmode.CompareTo(PdfName.Fitb) == 0)
                                 _pdfFitPageMode = VPFitPageMode.VPFPMDefault;
-                            else if (fitmode.CompareTo(PdfName.FITH) == 0)
+                            else if (fitmode.CompareTo(PdfName.Fith) == 0)
                                 _pdfFitPageMode = VPFitPageMode.VPFPMWidth;
-                            else if (fitmode.CompareTo(PdfName.FITV) == 0)
+                            else if (fitmode.CompareTo(PdfName.Fitv) == 0)
                                 _pdfFitPageMode = VPFitPageMode.VPFPMHeight;
-                            else if (fitmode.CompareTo(PdfName.FIT) == 0)
+                            else if (fitmode.CompareTo(PdfName.Fit) == 0)
                                 _pdfFitPageMode = VPFitPageMode.VPFPMPage;
-                            else if (fitmode.CompareTo(PdfName.XYZ) == 0)
+                            else if (fitmode.CompareTo(PdfName.Xyz) == 0)
                             {
                                 _pdfFitPageMode = VPFitPageMode.VPFPMMagnify;
                                 // In an XYZ destination [page /XYZ left top zoom] the zoom is
@@ -1192,15 +1193,15 @@ namespace PDFMiniTool.Models
                 // File Open Encrypt
                 if (IsProtected)
                 {
-                    // Encryption is written only for documents that were encrypted when opened. It
-                    // reuses the passwords recorded by InnerOpen and the edited permission bits.
+                    // Encryption is written only while protection is on. It uses the passwords
+                    // recorded by InnerOpen or set since, and the edited permission bits.
                     stamper.SetEncryption(true, UserPassword, OwnerPassword, _pdfPermission);
                 }
                 stamper.Close();
 
-                // overwrite
-                string targetPath = FullPath;
-                // Both values are read before InnerClose, because InnerClose resets FullPath and
+                // The chosen destination; unchanged, it is the open file, which is overwritten.
+                string targetPath = ModifiedFullPath;
+                // Both values are read before InnerClose, because InnerClose resets both paths and
                 // both passwords to empty strings.
                 string reopenPassword = OwnerPassword;
 
@@ -1229,7 +1230,7 @@ namespace PDFMiniTool.Models
             }
             catch (Exception e)
             {
-                MessageBoxResult eResult = MessageBox.Show(e.Message, LocalizedStrings.Resources.PDF_Info_Save_Header, MessageBoxButton.OK, MessageBoxImage.Hand);
+                MessageBoxResult eResult = MessageBox.Show(e.Message, Resources.Resources.MsgBox_ErrorWriteFile, MessageBoxButton.OK, MessageBoxImage.Hand);
                 IsBlocking = false;
                 return false;
             }

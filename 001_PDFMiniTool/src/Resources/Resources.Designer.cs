@@ -60,6 +60,33 @@ namespace PDFMiniTool.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to The open file cannot be overwritten. Choose another destination.
+        /// </summary>
+        internal static string LblCantOverwriteOpenFile {
+            get {
+                return ResourceManager.GetString("LblCantOverwriteOpenFile", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to No destination file is chosen. Yes: choose one now. No: save anyway. Cancel: do not save.
+        /// </summary>
+        internal static string LblNewPDF {
+            get {
+                return ResourceManager.GetString("LblNewPDF", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The PDF is already open. Yes: choose another destination. No: save to the open file. Cancel: do not save.
+        /// </summary>
+        internal static string LblPDFAlreadyOpen {
+            get {
+                return ResourceManager.GetString("LblPDFAlreadyOpen", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Open....
         /// </summary>
         internal static string MainWindow_Button_Open {
@@ -488,6 +515,33 @@ namespace PDFMiniTool.Resources {
         internal static string MsgBox_Title_IncorrectData {
             get {
                 return ResourceManager.GetString("MsgBox_Title_IncorrectData", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to This password opens the file with restricted permissions only. Yes: open it read-only. No: enter the owner password. Cancel: close the file.
+        /// </summary>
+        internal static string Password_Owner_FullPermission_Sub {
+            get {
+                return ResourceManager.GetString("Password_Owner_FullPermission_Sub", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The two passwords differ. Yes: try again. No: close the dialog.
+        /// </summary>
+        internal static string PasswordBoxInvalid {
+            get {
+                return ResourceManager.GetString("PasswordBoxInvalid", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to 1.{0}.
+        /// </summary>
+        internal static string PdfVersionInfo {
+            get {
+                return ResourceManager.GetString("PdfVersionInfo", resourceCulture);
             }
         }
         

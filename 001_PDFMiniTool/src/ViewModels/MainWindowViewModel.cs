@@ -11,12 +11,10 @@ using GalaSoft.MvvmLight.Command;
 using Microsoft.Win32;
 using PDFMiniTool.Models;
 using PDFMiniTool.Properties;
-using PDFMiniTool.Resources.Strings;
+using PDFMiniTool.Views;
 using BelvoLia.Adorners;
-using BelvoLia.Dialogs.MessageBoxes;
 using BelvoLia.Dialogs.SelectLanguage;
 using WPFLocalizeExtension.Engine;
-using PasswordConfirmedDialog = BelvoLia.Dialogs.MessageBoxes.PasswordConfirmedDialog;
 
 namespace PDFMiniTool.ViewModels
 {
@@ -117,6 +115,7 @@ namespace PDFMiniTool.ViewModels
             SetUserPasswordCommand.RaiseCanExecuteChanged();
             SetOwnerPasswordCommand.RaiseCanExecuteChanged();
             SetPermitPDFCommand.RaiseCanExecuteChanged();
+            SetDestinationPathCommand.RaiseCanExecuteChanged();
         }
 
         /// <summary>
@@ -139,9 +138,9 @@ namespace PDFMiniTool.ViewModels
 
             var ofd = new OpenFileDialog();
             ofd.InitialDirectory = Environment.CurrentDirectory;
-            ofd.Filter = PDF.NameFilter;
+            ofd.Filter = String.Format("{0}|*.{1}", Resources.Resources.String_OpenSaveDlgFilter_PDF, Resources.Resources.String_pdf);
             ofd.Multiselect = false;
-            ofd.Title = PDF.TitleOpenPDF;
+            ofd.Title = Resources.Resources.String_OpenDlgTitle;
 
             OpenFileDialog openFileDialog = ofd;
             var result = openFileDialog.ShowDialog();
@@ -156,7 +155,7 @@ namespace PDFMiniTool.ViewModels
             {
                 Thread thr = new Thread(() => 
                 {
-                    Doc.OpenPDFFile(fileName, null);
+                    Doc.Open(fileName, null);
                     SafeRefreshCommand();
                 }); 
                 // SetApartmentState has to be called before Start; it throws once the thread is
@@ -178,28 +177,28 @@ namespace PDFMiniTool.ViewModels
                 return;
             try
             {
-                // Cancel aborts the save. No clears HasChanged, which skips both checks below. Yes
-                // lets the user pick a destination first.
-                if (Doc.HasChanged && Doc.OpenFile == "")
+                // Cancel aborts the save. No resets the destination to the open file, which skips
+                // both checks below. Yes lets the user pick a destination first.
+                if (Doc.IsFullPathModified && Doc.FullPath == "")
                 {
-                    result = MessageBox.Show(PDF.LblPDFAlreadyOpen, MainWindow.ApplicationName,
+                    result = MessageBox.Show(Resources.Resources.LblPDFAlreadyOpen, MainWindow.ApplicationName,
                                              MessageBoxButton.YesNoCancel,
                                              MessageBoxImage.Question);
                     if (result == MessageBoxResult.Cancel)
                         return;
                     if (result == MessageBoxResult.No)
                     {
-                        Doc.HasChanged = false;
+                        Doc.ModifiedFullPath = Doc.FullPath;
                     }
                     if (result == MessageBoxResult.Yes)
                     {
                         SetDestinationPath();
                     }
                 }
-                // Answering No here leaves File empty and goes on to the save.
-                if (Doc.HasChanged && Doc.File == "")
+                // Answering No here leaves the destination empty and goes on to the save.
+                if (Doc.IsFullPathModified && Doc.ModifiedFullPath == "")
                 {
-                    result = MessageBox.Show(PDF.LblNewPDF, MainWindow.ApplicationName,
+                    result = MessageBox.Show(Resources.Resources.LblNewPDF, MainWindow.ApplicationName,
                                              MessageBoxButton.YesNoCancel,
                                              MessageBoxImage.Question);
                     if (result == MessageBoxResult.Cancel)
@@ -211,9 +210,9 @@ namespace PDFMiniTool.ViewModels
                 }
                 // Runs after the dialogs above, so a destination picked in them is also checked
                 // against the source file.
-                if (Doc.HasChanged && Doc.File == Doc.OpenFile)
+                if (Doc.IsFullPathModified && Doc.ModifiedFullPath == Doc.FullPath)
                 {
-                    result = MessageBox.Show(PDF.LblCantOverwriteOpenFile, MainWindow.ApplicationName,
+                    result = MessageBox.Show(Resources.Resources.LblCantOverwriteOpenFile, MainWindow.ApplicationName,
                                              MessageBoxButton.OK,
                                              MessageBoxImage.Exclamation);
                     return;
@@ -224,9 +223,9 @@ namespace PDFMiniTool.ViewModels
                     // thread. This is why it is set to STA below.
                     Thread thr = new Thread(() =>
                     {
-                        if (Doc.SavePDF())
+                        if (Doc.Save())
                         {
-                            MessageBoxResult saved = MessageBox.Show(PDF.LblPDFSaved, PDF.TitlePDFSaved,
+                            MessageBoxResult saved = MessageBox.Show(String.Format(Resources.Resources.MsgBox_FileSaved, Doc.FullPath), Resources.Resources.MsgBox_Title_FileSaved,
                                                                      MessageBoxButton.OK,
                                                                      MessageBoxImage.Asterisk);
                         }
@@ -249,7 +248,7 @@ namespace PDFMiniTool.ViewModels
 
         private bool CanSavePDF()
         {
-            return Doc != null && !Doc.IsProtected;
+            return Doc != null && !Doc.IsReadOnly;
         }
 
         private void SetProtectPDF()
@@ -259,7 +258,7 @@ namespace PDFMiniTool.ViewModels
 
         private bool CanSetProtectPDF()
         {
-            return Doc != null && Doc.IsProtectable && !Doc.IsProtected;
+            return Doc != null && Doc.IsLoaded && !Doc.IsReadOnly;
         }
 
         private void SetUserPassword()
@@ -269,7 +268,7 @@ namespace PDFMiniTool.ViewModels
             // "== true" already excludes null, so Cancel or closing the dialog sets nothing.
             if (dialogResult == true && dialogResult != null)
             {
-                Doc.SetUserPassword(result.PasswordText);
+                Doc.UserPassword = result.Password;
             }
         }
 
@@ -279,17 +278,17 @@ namespace PDFMiniTool.ViewModels
             Nullable<bool> dialogResult = result.ShowDialog();
             if (dialogResult == true && dialogResult != null)
             {
-                Doc.SetOwnerPassword(result.PasswordText);
+                Doc.OwnerPassword = result.Password;
             }
         }
 
         /// <summary>
-        /// Passwords and permissions can be set only after the document has changed and before it
-        /// is protected.
+        /// Passwords and permissions can be set only while protection is on and the document can
+        /// be changed.
         /// </summary>
         private bool CanSetPassword()
         {
-            if (Doc != null && Doc.HasChanged && !Doc.IsProtected)
+            if (Doc != null && Doc.IsProtected && !Doc.IsReadOnly)
                 return true;
             return false;
         }
@@ -298,22 +297,22 @@ namespace PDFMiniTool.ViewModels
         {
             var sfd = new SaveFileDialog(); 
             sfd.InitialDirectory = Environment.CurrentDirectory;
-            sfd.Filter = PDF.NameFilter;
-            sfd.Title = PDF.TitleSavePDF;
+            sfd.Filter = String.Format("{0}|*.{1}", Resources.Resources.String_OpenSaveDlgFilter_PDF, Resources.Resources.String_pdf);
+            sfd.Title = Resources.Resources.String_SaveDlgTitle;
             // The destination dialog is pre-filled with the document's own file name.
-            sfd.FileName = Doc.FileName;
+            sfd.FileName = Path.GetFileName(Doc.FullPath);
 
             var saveFileDialog = sfd;
             Nullable<bool> result = saveFileDialog.ShowDialog();
-            // On cancel, Doc.File keeps its previous value.
+            // On cancel, Doc.ModifiedFullPath keeps its previous value.
             if (result == false)
                 return;
-            Doc.File = saveFileDialog.FileName;
+            Doc.ModifiedFullPath = saveFileDialog.FileName;
         }
 
         private bool CanSetDestinationPath()
         {
-            if (Doc != null && Doc.IsProtectable && !Doc.IsProtected)
+            if (Doc != null && Doc.IsLoaded && !Doc.IsReadOnly)
                 return true;
             return false;
         }
@@ -322,14 +321,13 @@ namespace PDFMiniTool.ViewModels
         {
             var dialog =
                 new SelectLanguageDialog(Thread.CurrentThread.CurrentCulture.Name);
-            dialog.Languages = Culture.CurrentCultures();
             var result = dialog.ShowDialog();
 
             if (result == true)
             {
-                if (dialog.SelectedCulture != null)
+                if (dialog.SelectedLanguage != null)
                 {
-                    CurrentCultureInfo = dialog.SelectedCulture;
+                    CurrentCultureInfo = dialog.SelectedLanguage;
                     // Only the language part is stored, so "de-DE" is saved as "de".
                     Settings.Default.Culture_ISO_CODE = CurrentCultureInfo.TwoLetterISOLanguageName;
                     Settings.Default.Save();

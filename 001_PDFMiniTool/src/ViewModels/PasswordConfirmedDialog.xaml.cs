@@ -18,7 +18,7 @@ public partial class PasswordConfirmedDialog : Window {
     this.Password = this.boxPassword.Password;
     if (this.Password != this.boxConfirmedPassword.Password) {
       // Answering No closes the dialog with false, and Password still holds the first entry.
-      if (MessageBox.Show(PDFMiniTool.ViewModels.Resources.PasswordBoxInvalid, PasswordDialog.dialogCaption, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No) {
+      if (MessageBox.Show(PDFMiniTool.Resources.Resources.PasswordBoxInvalid, PDFMiniTool.Resources.Resources.String_AppTitle, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No) {
         this.DialogResult = false;
         return;
       }
