@@ -60,6 +60,14 @@ namespace PDFMiniTool.ViewModels
         /// </summary>
         private string _pathDragAndDrop = "";
 
+        /// <summary>
+        /// File filter of the open and save dialogs, in the current language.
+        /// </summary>
+        private static string PdfNameFilter
+        {
+            get { return String.Format("{0}|*.{1}", Resources.Resources.String_OpenSaveDlgFilter_PDF, Resources.Resources.String_pdf); }
+        }
+
         public IPDFDocumentExt Doc { get; set; }
 
         /// <summary>
@@ -138,7 +146,7 @@ namespace PDFMiniTool.ViewModels
 
             var ofd = new OpenFileDialog();
             ofd.InitialDirectory = Environment.CurrentDirectory;
-            ofd.Filter = String.Format("{0}|*.{1}", Resources.Resources.String_OpenSaveDlgFilter_PDF, Resources.Resources.String_pdf);
+            ofd.Filter = PdfNameFilter;
             ofd.Multiselect = false;
             ofd.Title = Resources.Resources.String_OpenDlgTitle;
 
@@ -297,7 +305,7 @@ namespace PDFMiniTool.ViewModels
         {
             var sfd = new SaveFileDialog(); 
             sfd.InitialDirectory = Environment.CurrentDirectory;
-            sfd.Filter = String.Format("{0}|*.{1}", Resources.Resources.String_OpenSaveDlgFilter_PDF, Resources.Resources.String_pdf);
+            sfd.Filter = PdfNameFilter;
             sfd.Title = Resources.Resources.String_SaveDlgTitle;
             // The destination dialog is pre-filled with the document's own file name.
             sfd.FileName = Path.GetFileName(Doc.FullPath);
