@@ -924,12 +924,16 @@ namespace PDFMiniTool.Models
                     // A reader that opened without full permissions is kept, its password recorded as
                     // the user password. The loop below then skips the password dialog and goes
                     // straight to the full-permissions question. With full permissions the
-                    // password is the owner password, as in the loop.
+                    // password is the owner password, and the user password it unlocks is recorded
+                    // too, as in the loop.
                     if (!_pdfReader.IsOpenedWithFullPermissions)
                         this.UserPassword = password;
                     else
                     {
                         this.OwnerPassword = password;
+                        byte[] computedUserPassword = _pdfReader.ComputeUserPassword();
+                        if (computedUserPassword != null)
+                            this.UserPassword = LocalStore.GetInstance().EncodingForConvert.GetString(computedUserPassword);
                         return true;
                     }
                 }
@@ -1012,9 +1016,13 @@ namespace PDFMiniTool.Models
                     }
                 }
                 else {
-                    // A password that gives full permissions is kept as the owner password. Save
-                    // passes it to SetEncryption and uses it to reopen.
+                    // A password that gives full permissions is kept as the owner password, and
+                    // the user password it unlocks (empty when the file has none) as the user
+                    // password. Save passes both to SetEncryption and reopens with the owner one.
                     this.OwnerPassword = opwd;
+                    byte[] computedUserPassword = _pdfReader.ComputeUserPassword();
+                    if (computedUserPassword != null)
+                        this.UserPassword = LocalStore.GetInstance().EncodingForConvert.GetString(computedUserPassword);
                     return true;
                 }
                 
@@ -1193,8 +1201,9 @@ namespace PDFMiniTool.Models
                 // File Open Encrypt
                 if (IsProtected)
                 {
-                    // Encryption is written only while protection is on. It uses the passwords
-                    // recorded by InnerOpen or set since, and the edited permission bits.
+                    // Encryption is written only while protection is on. It uses the user and
+                    // owner passwords, as InnerOpen recorded them from the owner password or as
+                    // set since, and the edited permission bits.
                     stamper.SetEncryption(true, UserPassword, OwnerPassword, _pdfPermission);
                 }
                 stamper.Close();
@@ -1224,7 +1233,7 @@ namespace PDFMiniTool.Models
                 IsBlocking = false;
                 // Reopening reloads every field from the saved file and raises the change
                 // notifications. It passes the owner password captured above, so an encrypted
-                // result opens with it again.
+                // result opens with it again, and InnerOpen records the user password it unlocks.
                 bool isReopenOK = this.Open(targetPath, reopenPassword);  // notify
                 return true;
             }
