@@ -930,10 +930,7 @@ namespace PDFMiniTool.Models
                         this.UserPassword = password;
                     else
                     {
-                        this.OwnerPassword = password;
-                        byte[] computedUserPassword = _pdfReader.ComputeUserPassword();
-                        if (computedUserPassword != null)
-                            this.UserPassword = LocalStore.GetInstance().EncodingForConvert.GetString(computedUserPassword);
+                        this.InnerRecordOwnerPassword(password);
                         return true;
                     }
                 }
@@ -1016,17 +1013,27 @@ namespace PDFMiniTool.Models
                     }
                 }
                 else {
-                    // A password that gives full permissions is kept as the owner password, and
-                    // the user password it unlocks (empty when the file has none) as the user
-                    // password. Save passes both to SetEncryption and reopens with the owner one.
-                    this.OwnerPassword = opwd;
-                    byte[] computedUserPassword = _pdfReader.ComputeUserPassword();
-                    if (computedUserPassword != null)
-                        this.UserPassword = LocalStore.GetInstance().EncodingForConvert.GetString(computedUserPassword);
+                    // A password that gives full permissions is kept as the owner password, with
+                    // the user password it unlocks. Save passes both to SetEncryption and reopens
+                    // with the owner one.
+                    this.InnerRecordOwnerPassword(opwd);
                     return true;
                 }
                 
             } // end while(true)
+        }
+
+        /// <summary>
+        /// Records a password that opened the file with full permissions as the owner password,
+        /// and the user password it unlocks (empty when the file has none) as the user password.
+        /// A file that is not encrypted unlocks none, and UserPassword stays as it is.
+        /// </summary>
+        private void InnerRecordOwnerPassword(String password)
+        {
+            this.OwnerPassword = password;
+            byte[] computedUserPassword = _pdfReader.ComputeUserPassword();
+            if (computedUserPassword != null)
+                this.UserPassword = LocalStore.GetInstance().EncodingForConvert.GetString(computedUserPassword);
         }
 
         private bool InnerInitInfo()
