@@ -1066,23 +1066,23 @@ namespace PDFMiniTool.Models
         {
             if (!IsLoaded)
                 return false;
-            // Starts from the flags iTextSharp reports. It then adds the window flags and the
-            // non-full-screen mode found in the catalog's /ViewerPreferences dictionary.
+            // Starts from the flags iTextSharp reports. It then adds the window flags set to true
+            // and the non-full-screen mode found in the catalog's /ViewerPreferences dictionary.
             _pdfViewerPreferences = _pdfReader.SimpleViewerPreferences;
             PdfDictionary catalog = _pdfReader.Catalog;
 
             PdfDictionary vpref = catalog.GetAsDict(PdfName.Viewerpreferences);
             if (vpref != null)
             {
-                if (vpref.Contains(PdfName.Hidetoolbar))
+                if (vpref.GetAsBoolean(PdfName.Hidetoolbar)?.BooleanValue == true)
                     _pdfViewerPreferences |= PdfWriter.HideToolbar;
-                if (vpref.Contains(PdfName.Hidemenubar))
+                if (vpref.GetAsBoolean(PdfName.Hidemenubar)?.BooleanValue == true)
                     _pdfViewerPreferences |= PdfWriter.HideMenubar;
-                if (vpref.Contains(PdfName.Hidewindowui))
+                if (vpref.GetAsBoolean(PdfName.Hidewindowui)?.BooleanValue == true)
                     _pdfViewerPreferences |= PdfWriter.HideWindowUI;
-                if(vpref.Contains(PdfName.Centerwindow))
+                if(vpref.GetAsBoolean(PdfName.Centerwindow)?.BooleanValue == true)
                     _pdfViewerPreferences |= PdfWriter.CenterWindow;
-                if (vpref.Contains(PdfName.Displaydoctitle))
+                if (vpref.GetAsBoolean(PdfName.Displaydoctitle)?.BooleanValue == true)
                     _pdfViewerPreferences |= PdfWriter.DisplayDocTitle;
 
                 if (vpref.Contains(PdfName.Nonfullscreenpagemode))
@@ -1104,14 +1104,15 @@ namespace PDFMiniTool.Models
             PdfDictionary openaction = catalog.GetAsDict(PdfName.Openaction);
             if (openaction != null)
             {
-                // Only a GoTo action with a /D destination is read. In that array element 0 is the
-                // page and element 1 the fit type.
+                // Only a GoTo action with a /D destination array is read. In that array element 0
+                // is the page and element 1 the fit type. A named destination gives no array, and
+                // the fit mode and zoom keep their defaults.
                 if (openaction.Contains(PdfName.S) && (openaction.GetAsName(PdfName.S).CompareTo(PdfName.Goto) == 0))
                 {
                     if (openaction.Contains(PdfName.D))
                     {
                         PdfArray dictD = openaction.GetAsArray(PdfName.D);
-                        PdfName fitmode = dictD[1] as PdfName;
+                        PdfName fitmode = dictD?[1] as PdfName;
                         if (fitmode != null)
                         {
                             // /FitB is what Save writes for the default mode, so Default survives
