@@ -159,23 +159,25 @@ namespace PDFMiniTool.ViewModels
 
         private void OpenPDF(string fileName)
         {
-            try 
+            // The catch runs on the worker thread, where Open throws, so a failed open shows its
+            // message instead of ending the process.
+            Thread thr = new Thread(() => 
             {
-                Thread thr = new Thread(() => 
+                try 
                 {
                     Doc.Open(fileName, null);
                     SafeRefreshCommand();
-                }); 
-                // SetApartmentState has to be called before Start; it throws once the thread is
-                // running.
-                thr.SetApartmentState(ApartmentState.STA);
-                thr.Start();
-            }
-            catch (Exception ex)
-            {
-                var result = MessageBox.Show(ex.Message, MainWindow.ApplicationName, MessageBoxButton.OK,
-                                             MessageBoxImage.Hand);
-            }
+                }
+                catch (Exception ex)
+                {
+                    var result = MessageBox.Show(ex.Message, MainWindow.ApplicationName, MessageBoxButton.OK,
+                                                 MessageBoxImage.Hand);
+                }
+            }); 
+            // SetApartmentState has to be called before Start; it throws once the thread is
+            // running.
+            thr.SetApartmentState(ApartmentState.STA);
+            thr.Start();
         }
 
         private void SavePDF()
@@ -373,8 +375,8 @@ namespace PDFMiniTool.ViewModels
             else
                 args.Effects = DragDropEffects.Copy;
             // The icon adorner is shown for any single file, PDF or not. The PDF check only sets
-            // the drop effect.
-            Icon ico = System.Drawing.Icon.ExtractAssociatedIcon(_pathDragAndDrop);
+            // the drop effect. A folder has no associated icon, so it gets no adorner.
+            Icon ico = File.Exists(_pathDragAndDrop) ? System.Drawing.Icon.ExtractAssociatedIcon(_pathDragAndDrop) : null;
             if (ico == null) return;
             var adornerLayer =
                 AdornerLayer.GetAdornerLayer((((MainWindow) Application.Current.MainWindow).mainGrid));
