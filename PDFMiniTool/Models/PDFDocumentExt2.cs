@@ -404,7 +404,7 @@ namespace PDFMiniTool.Models
             {
                 if (!IsProtected)
                     return false;
-                return (_pdfPermission & (int)PdfWriter.ALLOW_COPY) != 0; 
+                return (_pdfPermission & PdfWriter.ALLOW_COPY) != 0; 
             }
             set
             {
@@ -412,10 +412,10 @@ namespace PDFMiniTool.Models
                     return;
 
                 if (value)
-                    _pdfPermission |= (int)PdfWriter.ALLOW_COPY;
+                    _pdfPermission |= PdfWriter.ALLOW_COPY;
                 else
                 {
-                    _pdfPermission &= (~(int)PdfWriter.ALLOW_COPY);
+                    _pdfPermission &= (~PdfWriter.ALLOW_COPY);
                 }
                 RaisePropertyChanged("PermitExtractContent" );
             }
@@ -427,7 +427,7 @@ namespace PDFMiniTool.Models
             {
                 if (!IsProtected)
                     return false;
-                return (_pdfPermission & (int)PdfWriter.ALLOW_SCREENREADERS) != 0; 
+                return (_pdfPermission & PdfWriter.ALLOW_SCREENREADERS) != 0; 
             }
             set
             {
@@ -435,10 +435,10 @@ namespace PDFMiniTool.Models
                     return;
 
                 if (value)
-                    _pdfPermission |= (int)PdfWriter.ALLOW_SCREENREADERS;
+                    _pdfPermission |= PdfWriter.ALLOW_SCREENREADERS;
                 else
                 {
-                    _pdfPermission &= (~(int)PdfWriter.ALLOW_SCREENREADERS);
+                    _pdfPermission &= (~PdfWriter.ALLOW_SCREENREADERS);
                 }
                 RaisePropertyChanged("PermitAccessibilityExtractContent" );
             }
@@ -450,7 +450,7 @@ namespace PDFMiniTool.Models
             {
                 if (!IsProtected)
                     return false;
-                return (_pdfPermission & (int)(PdfWriter.ALLOW_PRINTING | PdfWriter.ALLOW_DEGRADED_PRINTING)) == (int)(PdfWriter.ALLOW_PRINTING | PdfWriter.ALLOW_DEGRADED_PRINTING); 
+                return (_pdfPermission & (PdfWriter.ALLOW_PRINTING | PdfWriter.ALLOW_DEGRADED_PRINTING)) == (PdfWriter.ALLOW_PRINTING | PdfWriter.ALLOW_DEGRADED_PRINTING); 
             }
             set
             {
@@ -458,10 +458,10 @@ namespace PDFMiniTool.Models
                     return;
 
                 if (value)
-                    _pdfPermission |= (int)(PdfWriter.ALLOW_PRINTING | PdfWriter.ALLOW_DEGRADED_PRINTING);
+                    _pdfPermission |= (PdfWriter.ALLOW_PRINTING | PdfWriter.ALLOW_DEGRADED_PRINTING);
                 else
                 {
-                    _pdfPermission &= (~((int)(PdfWriter.ALLOW_PRINTING | PdfWriter.ALLOW_DEGRADED_PRINTING)));
+                    _pdfPermission &= (~(PdfWriter.ALLOW_PRINTING | PdfWriter.ALLOW_DEGRADED_PRINTING));
                 }
                 // PermitPrint is notified too, because both properties share the degraded-printing
                 // bit.
@@ -476,7 +476,7 @@ namespace PDFMiniTool.Models
             {
                 if (!IsProtected)
                     return false;
-                return (_pdfPermission & (int)PdfWriter.ALLOW_MODIFY_ANNOTATIONS) != 0; 
+                return (_pdfPermission & PdfWriter.ALLOW_MODIFY_ANNOTATIONS) != 0; 
             } 
             set
             {
@@ -484,10 +484,10 @@ namespace PDFMiniTool.Models
                     return;
 
                 if (value)
-                    _pdfPermission |= (int)PdfWriter.ALLOW_MODIFY_ANNOTATIONS;
+                    _pdfPermission |= PdfWriter.ALLOW_MODIFY_ANNOTATIONS;
                 else
                 {
-                    _pdfPermission &= (~(int)PdfWriter.ALLOW_MODIFY_ANNOTATIONS);
+                    _pdfPermission &= (~PdfWriter.ALLOW_MODIFY_ANNOTATIONS);
                 }
                 RaisePropertyChanged("PermitAnnotations");
             }
@@ -499,7 +499,7 @@ namespace PDFMiniTool.Models
             {
                 if (!IsProtected)
                     return false;
-                return (_pdfPermission & (int)PdfWriter.ALLOW_FILL_IN) != 0; 
+                return (_pdfPermission & PdfWriter.ALLOW_FILL_IN) != 0; 
             }
             set 
             {
@@ -507,10 +507,10 @@ namespace PDFMiniTool.Models
                     return;
 
                 if (value)
-                    _pdfPermission |= (int)PdfWriter.ALLOW_FILL_IN;
+                    _pdfPermission |= PdfWriter.ALLOW_FILL_IN;
                 else
                 {
-                    _pdfPermission &= (~(int)PdfWriter.ALLOW_FILL_IN);
+                    _pdfPermission &= (~PdfWriter.ALLOW_FILL_IN);
                 }
                 RaisePropertyChanged("PermitFormsFill");
             }
@@ -522,7 +522,7 @@ namespace PDFMiniTool.Models
             {
                 if (!IsProtected)
                     return false;
-                return (_pdfPermission & (int)PdfWriter.ALLOW_ASSEMBLY) != 0; 
+                return (_pdfPermission & PdfWriter.ALLOW_ASSEMBLY) != 0; 
             } 
             set 
             {
@@ -530,10 +530,10 @@ namespace PDFMiniTool.Models
                     return;
 
                 if (value)
-                    _pdfPermission |= (int)PdfWriter.ALLOW_ASSEMBLY;
+                    _pdfPermission |= PdfWriter.ALLOW_ASSEMBLY;
                 else
                 {
-                    _pdfPermission &= (~(int)PdfWriter.ALLOW_ASSEMBLY);
+                    _pdfPermission &= (~PdfWriter.ALLOW_ASSEMBLY);
                 }
                 RaisePropertyChanged("PermitAssembleDocument");
             }
@@ -855,7 +855,7 @@ namespace PDFMiniTool.Models
         {
             if (!File.Exists(path))
             {
-                MessageBoxResult errorResult = MessageBox.Show(String.Format(Resources.Resources.MsgBox_MissingFile, path), Resources.Resources.MsgBox_Title_ErrorOpenFile, MessageBoxButton.OK, MessageBoxImage.Hand);
+                MessageBox.Show(String.Format(Resources.Resources.MsgBox_MissingFile, path), Resources.Resources.MsgBox_Title_ErrorOpenFile, MessageBoxButton.OK, MessageBoxImage.Hand);
                 return false;
             }
 
@@ -950,7 +950,7 @@ namespace PDFMiniTool.Models
             }
             catch(Exception ex)
             {
-                MessageBoxResult errorResult = MessageBox.Show(ex.Message, Resources.Resources.MsgBox_Title_ErrorOpenFile, MessageBoxButton.OK, MessageBoxImage.Hand);
+                MessageBox.Show(ex.Message, Resources.Resources.MsgBox_Title_ErrorOpenFile, MessageBoxButton.OK, MessageBoxImage.Hand);
                 this.InnerClose();
                 return false;
             }
@@ -984,7 +984,7 @@ namespace PDFMiniTool.Models
                     }
                     catch (Exception ex)
                     {
-                        MessageBoxResult errorResult = MessageBox.Show(ex.Message, Resources.Resources.MsgBox_Title_ErrorOpenFile, MessageBoxButton.OK, MessageBoxImage.Hand);
+                        MessageBox.Show(ex.Message, Resources.Resources.MsgBox_Title_ErrorOpenFile, MessageBoxButton.OK, MessageBoxImage.Hand);
                         this.InnerClose();
                         return false;
                     }
@@ -1058,7 +1058,7 @@ namespace PDFMiniTool.Models
                 return false;
             // Unprotected files keep no permission bits. While IsProtected is false, every Permit
             // property reads false and ignores writes.
-            _pdfPermission = IsProtected ? (int)_pdfReader.Permissions : 0x00;
+            _pdfPermission = IsProtected ? _pdfReader.Permissions : 0x00;
             return true;
         }
 
@@ -1242,12 +1242,12 @@ namespace PDFMiniTool.Models
                 // Reopening reloads every field from the saved file and raises the change
                 // notifications. It passes the owner password captured above, so an encrypted
                 // result opens with it again, and InnerOpen records the user password it unlocks.
-                bool isReopenOK = this.Open(targetPath, reopenPassword);  // notify
+                this.Open(targetPath, reopenPassword);  // notify
                 return true;
             }
             catch (Exception e)
             {
-                MessageBoxResult eResult = MessageBox.Show(e.Message, Resources.Resources.MsgBox_ErrorWriteFile, MessageBoxButton.OK, MessageBoxImage.Hand);
+                MessageBox.Show(e.Message, Resources.Resources.MsgBox_ErrorWriteFile, MessageBoxButton.OK, MessageBoxImage.Hand);
                 IsBlocking = false;
                 return false;
             }

@@ -150,11 +150,10 @@ namespace PDFMiniTool.ViewModels
             ofd.Multiselect = false;
             ofd.Title = Resources.Resources.String_OpenDlgTitle;
 
-            OpenFileDialog openFileDialog = ofd;
-            var result = openFileDialog.ShowDialog();
+            var result = ofd.ShowDialog();
             if (result == false)
                 return;
-            OpenPDF(openFileDialog.FileName);
+            OpenPDF(ofd.FileName);
         }
 
         private void OpenPDF(string fileName)
@@ -170,8 +169,8 @@ namespace PDFMiniTool.ViewModels
                 }
                 catch (Exception ex)
                 {
-                    var result = MessageBox.Show(ex.Message, MainWindow.ApplicationName, MessageBoxButton.OK,
-                                                 MessageBoxImage.Hand);
+                    MessageBox.Show(ex.Message, MainWindow.ApplicationName, MessageBoxButton.OK,
+                                    MessageBoxImage.Hand);
                 }
             }); 
             // SetApartmentState has to be called before Start; it throws once the thread is
@@ -222,9 +221,9 @@ namespace PDFMiniTool.ViewModels
                 // against the source file.
                 if (Doc.IsFullPathModified && Doc.ModifiedFullPath == Doc.FullPath)
                 {
-                    result = MessageBox.Show(Resources.Resources.LblCantOverwriteOpenFile, MainWindow.ApplicationName,
-                                             MessageBoxButton.OK,
-                                             MessageBoxImage.Exclamation);
+                    MessageBox.Show(Resources.Resources.LblCantOverwriteOpenFile, MainWindow.ApplicationName,
+                                    MessageBoxButton.OK,
+                                    MessageBoxImage.Exclamation);
                     return;
                 }
                 try
@@ -235,9 +234,9 @@ namespace PDFMiniTool.ViewModels
                     {
                         if (Doc.Save())
                         {
-                            MessageBoxResult saved = MessageBox.Show(String.Format(Resources.Resources.MsgBox_FileSaved, Doc.FullPath), Resources.Resources.MsgBox_Title_FileSaved,
-                                                                     MessageBoxButton.OK,
-                                                                     MessageBoxImage.Asterisk);
+                            MessageBox.Show(String.Format(Resources.Resources.MsgBox_FileSaved, Doc.FullPath), Resources.Resources.MsgBox_Title_FileSaved,
+                                            MessageBoxButton.OK,
+                                            MessageBoxImage.Asterisk);
                         }
                     });
                     thr.SetApartmentState(ApartmentState.STA);
@@ -245,14 +244,14 @@ namespace PDFMiniTool.ViewModels
                 }
                 catch (Exception exception)
                 {
-                    MessageBoxResult mr = MessageBox.Show(exception.Message, MainWindow.ApplicationName, MessageBoxButton.OK,
-                                                         MessageBoxImage.Hand);
+                    MessageBox.Show(exception.Message, MainWindow.ApplicationName, MessageBoxButton.OK,
+                                    MessageBoxImage.Hand);
                 }
             }
             catch (Exception exception)
             {
-                MessageBoxResult mr = MessageBox.Show(exception.Message, MainWindow.ApplicationName, MessageBoxButton.OK,
-                                                      MessageBoxImage.Hand);
+                MessageBox.Show(exception.Message, MainWindow.ApplicationName, MessageBoxButton.OK,
+                                MessageBoxImage.Hand);
             }
         }
 
@@ -273,22 +272,20 @@ namespace PDFMiniTool.ViewModels
 
         private void SetUserPassword()
         {
-            var result = new PasswordConfirmedDialog();
-            Nullable<bool> dialogResult = result.ShowDialog();
-            // "== true" already excludes null, so Cancel or closing the dialog sets nothing.
-            if (dialogResult == true && dialogResult != null)
+            var dialog = new PasswordConfirmedDialog();
+            // Cancel or closing the dialog sets nothing.
+            if (dialog.ShowDialog() == true)
             {
-                Doc.UserPassword = result.Password;
+                Doc.UserPassword = dialog.Password;
             }
         }
 
         private void SetOwnerPassword()
         {
-            var result = new PasswordConfirmedDialog();
-            Nullable<bool> dialogResult = result.ShowDialog();
-            if (dialogResult == true && dialogResult != null)
+            var dialog = new PasswordConfirmedDialog();
+            if (dialog.ShowDialog() == true)
             {
-                Doc.OwnerPassword = result.Password;
+                Doc.OwnerPassword = dialog.Password;
             }
         }
 
@@ -312,12 +309,11 @@ namespace PDFMiniTool.ViewModels
             // The destination dialog is pre-filled with the document's own file name.
             sfd.FileName = Path.GetFileName(Doc.FullPath);
 
-            var saveFileDialog = sfd;
-            Nullable<bool> result = saveFileDialog.ShowDialog();
+            Nullable<bool> result = sfd.ShowDialog();
             // On cancel, Doc.ModifiedFullPath keeps its previous value.
             if (result == false)
                 return;
-            Doc.ModifiedFullPath = saveFileDialog.FileName;
+            Doc.ModifiedFullPath = sfd.FileName;
         }
 
         private bool CanSetDestinationPath()

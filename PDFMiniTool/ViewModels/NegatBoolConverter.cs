@@ -12,8 +12,7 @@ namespace PDFMiniTool.ViewModels
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // The cast throws on null or non-bool input, so bind only bool sources.
-            var currentSatus = (bool) value;
-            return !currentSatus;
+            return !(bool) value;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
