@@ -1111,8 +1111,8 @@ namespace PDFMiniTool.Models
                 {
                     if (openaction.Contains(PdfName.D))
                     {
-                        PdfArray dictD = openaction.GetAsArray(PdfName.D);
-                        PdfName fitmode = dictD?[1] as PdfName;
+                        PdfArray destination = openaction.GetAsArray(PdfName.D);
+                        PdfName fitmode = destination?[1] as PdfName;
                         if (fitmode != null)
                         {
                             // /FitB is what Save writes for the default mode, so Default survives
@@ -1131,7 +1131,7 @@ namespace PDFMiniTool.Models
                                 // In an XYZ destination [page /XYZ left top zoom] the zoom is
                                 // element 4, a factor shown here as a percentage; for example 1.5
                                 // becomes 150. A null zoom is not a PdfNumber and gives 100.
-                                PdfNumber number = dictD[4] as PdfNumber;
+                                PdfNumber number = destination[4] as PdfNumber;
                                 if(number != null)
                                     _pdfMagnify = number.FloatValue * 100;
                                 else

@@ -125,9 +125,9 @@ namespace BelvoLia.Dialogs.SelectLanguage
 			// Only names of two or more characters are looked up.
 			if (cultureName.Count() > 1)
 			{
-				var nrlaci = CultureInfo.GetCultureInfo(cultureName);
-				if (cultures.Any(info => info.LCID == nrlaci.LCID) && languages.All(info => info.LCID != nrlaci.LCID))
-					languages.Add(nrlaci);
+				var neutralLanguage = CultureInfo.GetCultureInfo(cultureName);
+				if (cultures.Any(info => info.LCID == neutralLanguage.LCID) && languages.All(info => info.LCID != neutralLanguage.LCID))
+					languages.Add(neutralLanguage);
 			}
 
 			return languages;

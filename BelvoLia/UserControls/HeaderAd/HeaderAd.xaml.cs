@@ -14,7 +14,7 @@ namespace BelvoLia.UserControls.HeaderAd
 		/// Wired to layoutRoot's PreviewMouseLeftButtonDown, so any press in the control opens the
 		/// page.
 		/// </summary>
-		private void gridHead_MouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
+		private void layoutRoot_PreviewMouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
 		{
 			System.Diagnostics.Process.Start("http://www.vendor.example");
 		}
